@@ -301,9 +301,10 @@ public class TM_LeaderboardManager : MonoBehaviour
 		// The piece after the last newline is never parsed; an empty reply gives zero entries.
 		int iNum = aLeaderboards.Length-1;
 		
-		// A new list replaces the caller's field through ref, so anyone holding the old list keeps
-		// the old data.
-		entryList = new List<TM_LeaderboardEntry>();
+		// The list is refilled in place (made only the first time), so anyone holding it sees the
+		// new data.
+		entryList = entryList ?? new List<TM_LeaderboardEntry>();
+		entryList.Clear();
 		
 		for (int i = 0; i < iNum; ++i)
 		{
