@@ -22,7 +22,14 @@ public static class Program
         string line;
         while (!Host.QuitCalled && (line = Console.ReadLine()) != null)
         {
-            Console.Write(Run(scene, line));
+            try
+            {
+                Console.Write(Run(scene, line));
+            }
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is NullReferenceException)
+            {
+                Console.WriteLine("cannot do \"" + line + "\": " + e.Message);
+            }
         }
         if (Host.QuitCalled)
         {
