@@ -53,7 +53,9 @@ public class Scene
     void BuildScene(Transform root)
     {
         GameObject player = Make("Player", root, LayerPlayer);
-        Player = Add<PlayerController>(player, p => p.Prefab_Pieces = new[] { Piece("square"), Piece("triangle"), Piece("circle") });
+        GameObject jetShot = Projectile("jet_shot", LayerPlayerProjectile, 40f, 0.8f, 1f);
+        GameObject shell = TankShell();
+        Player = Add<PlayerController>(player, p => p.Prefab_Pieces = new[] { Piece("square", jetShot, shell), Piece("triangle", jetShot, shell), Piece("circle", jetShot, shell) });
         Add<TM_CombatComponent>(player);
         Add<BoxCollider2D>(player, c => c.size = new Vector2(1.5f, 1.5f));
         Add<CircleShadowComponent>(Make("Shadow", player.transform), s => s.fShadowCasterHeight = 5f);
@@ -197,13 +199,9 @@ public class Scene
         return Add<TM_Weapon>(g, w => { w.Prefab_Projectile = projectile; w.iFakeAltitude = altitude; w.CooldownTime = cooldown; w.ShotsPerBurst = 1; });
     }
 
-    /// <summary>A piece of the ship: its jet gun shoots the air, its tank gun shells the ground and ends in a ground explosion.</summary>
-    static GameObject Piece(string shape)
+    /// <summary>The tank's shell ends in a ground explosion: shrapnel, and a ring that clears enemy shots and knocks enemies back.</summary>
+    static GameObject TankShell()
     {
-        GameObject g = Host.Prefab(shape);
-        g.layer = LayerPiece;
-        Add<BoxCollider2D>(g, c => c.enabled = false);
-        Add<TM_CombatComponent>(g);
         GameObject shell = Projectile("tank_shell", LayerPlayerProjectile, 25f, 0.8f, 2f);
         Add<MoreProjectilesOnDeathComponent>(shell, m =>
         {
@@ -213,9 +211,19 @@ public class Scene
         GameObject ring = Make("GroundExplosion", shell.transform);
         Add<SpriteRenderer>(ring);
         Add<ClearEnemyProjectilesRing>(ring, r => { r.fClearProjectilesRange = 12f; r.RingExpandTime = 0.3f; });
+        return shell;
+    }
+
+    /// <summary>A piece of the ship: its jet gun shoots the air (altitude 1), its tank gun shells the ground (altitude 0).</summary>
+    static GameObject Piece(string shape, GameObject jetShot, GameObject shell)
+    {
+        GameObject g = Host.Prefab(shape);
+        g.layer = LayerPiece;
+        Add<BoxCollider2D>(g, c => c.enabled = false);
+        Add<TM_CombatComponent>(g);
         Add<ShapeComponent>(g, s =>
         {
-            s.airWeapon = Weapon(Make("AirWeapon", g.transform), Projectile("jet_shot", LayerPlayerProjectile, 40f, 0.8f, 1f), 1, 0.2f);
+            s.airWeapon = Weapon(Make("AirWeapon", g.transform), jetShot, 1, 0.2f);
             s.groundWeapon = Weapon(Make("GroundWeapon", g.transform), shell, 0, 0.6f);
         });
         return g;
@@ -265,8 +273,9 @@ public class Scene
     /// <summary>The off-screen pointer: an arrow and a distance text.</summary>
     static SpriteRenderer Pointer(Transform parent)
     {
-        Add<MeshRenderer>(Make("Distance", parent));
-        Add<TextMeshPro>(parent.FindChild("Distance").gameObject);
+        GameObject distance = Make("Distance", parent);
+        Add<MeshRenderer>(distance);
+        Add<TextMeshPro>(distance);
         return Add<SpriteRenderer>(Make("Arrow", parent));
     }
 

@@ -420,16 +420,16 @@ namespace UnityEngine
         /// <summary>Enter on the first frame two triggers overlap, Stay on the frames after; sent to every script of both objects.</summary>
         internal static void Contacts()
         {
-            List<IGrouping<int, Collider2D>> layers = Live().SelectMany(g => g.components).OfType<Collider2D>()
-                .Where(c => c.enabled).GroupBy(c => c.gameObject.layer).ToList();
+            List<(int layer, List<Collider2D> colliders)> layers = Live().SelectMany(g => g.components).OfType<Collider2D>()
+                .Where(c => c.enabled).GroupBy(c => c.gameObject.layer).Select(g => (g.Key, g.ToList())).ToList();
             HashSet<(int, int)> now = new HashSet<(int, int)>();
             List<(Collider2D, Collider2D, string)> events = new List<(Collider2D, Collider2D, string)>();
             for (int l = 0; l < layers.Count; l++)
             {
                 for (int m = l; m < layers.Count; m++)
                 {
-                    if (Ignored(layers[l].Key, layers[m].Key)) continue;
-                    List<Collider2D> first = layers[l].ToList(), second = layers[m].ToList();
+                    if (Ignored(layers[l].layer, layers[m].layer)) continue;
+                    List<Collider2D> first = layers[l].colliders, second = layers[m].colliders;
                     for (int i = 0; i < first.Count; i++)
                     {
                         for (int j = l == m ? i + 1 : 0; j < second.Count; j++)
