@@ -119,11 +119,12 @@ public static class Program
         Transform canvas = scene.Leaderboards.myCanvas.transform;
         for (int i = 0; i < canvas.childCount; i++)
         {
-            TMP_Text name = canvas.GetChild(i).FindChild("Text_Name").GetComponent<TMP_Text>();
-            if (!string.IsNullOrEmpty(name.text))
+            Transform row = canvas.GetChild(i);
+            TMP_Text Text(string name) => row.FindChild(name).GetComponent<TMP_Text>();
+            if (!string.IsNullOrEmpty(Text("Text_Name").text))
             {
-                rows.Append(canvas.GetChild(i).FindChild("Text_Rank").GetComponent<TMP_Text>().text + " " + name.text + " " +
-                    canvas.GetChild(i).FindChild("Text_Score").GetComponent<TMP_Text>().text + (name.color.g == 0f ? " *" : string.Empty) + "\n");
+                rows.Append(Text("Text_Rank").text + " " + Text("Text_Name").text + " " + Text("Text_Score").text +
+                    (Text("Text_Name").color.g == 0f ? " *" : string.Empty) + "\n");
             }
         }
         return rows.ToString();

@@ -61,9 +61,10 @@ public class Scene
         Add<CircleShadowComponent>(Make("Shadow", player.transform), s => s.fShadowCasterHeight = 5f);
         GameObject beam = Projectile("laser_beam", LayerPlayerProjectile, 0f, 1.5f, 3f);
         Add<MeshRenderer>(beam);
-        beam.GetComponent<TM_Projectile>().DontDestroyOnHit = true;
-        beam.GetComponent<TM_Projectile>().DamageEveryThisOften = 0.1f;
-        beam.GetComponent<TM_Projectile>().iFakeAltitude = 1;
+        TM_Projectile beamShot = beam.GetComponent<TM_Projectile>();
+        beamShot.DontDestroyOnHit = true;
+        beamShot.DamageEveryThisOften = 0.1f;
+        beamShot.iFakeAltitude = 1;
         Player.LaserWeapon = Weapon(Make("Laser", player.transform), beam, 1, 1f);
         Player.LaserWeapon.weaponType = E_TM_WeaponType.beam;
 

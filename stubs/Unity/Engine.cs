@@ -28,8 +28,8 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
         public static Object Instantiate(Object original) => Engine.Clone((GameObject)original);
         public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
-        public static T FindObjectOfType<T>() where T : Object => Engine.Live().SelectMany(g => g.components).OfType<T>().FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object => Engine.Live().SelectMany(g => g.components).OfType<T>().ToArray();
+        public static T FindObjectOfType<T>() where T : Object => Engine.Live<T>().FirstOrDefault();
+        public static T[] FindObjectsOfType<T>() where T : Object => Engine.Live<T>().ToArray();
     }
 
     public sealed class GameObject : Object
@@ -262,7 +262,9 @@ namespace UnityEngine
         /// <summary>Active objects in the scene, as Find and FindObjectsOfType see them.</summary>
         internal static IEnumerable<GameObject> Live() => objects.Where(g => !g.destroyed && g.InScene && g.activeInHierarchy);
 
-        internal static List<MonoBehaviour> Behaviours() => Live().SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
+        internal static IEnumerable<T> Live<T>() => Live().SelectMany(g => g.components).OfType<T>();
+
+        internal static List<MonoBehaviour> Behaviours() => Live<MonoBehaviour>().ToList();
 
         internal static bool Runs(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
 
@@ -420,8 +422,8 @@ namespace UnityEngine
         /// <summary>Enter on the first frame two triggers overlap, Stay on the frames after; sent to every script of both objects.</summary>
         internal static void Contacts()
         {
-            List<(int layer, List<Collider2D> colliders)> layers = Live().SelectMany(g => g.components).OfType<Collider2D>()
-                .Where(c => c.enabled).GroupBy(c => c.gameObject.layer).Select(g => (g.Key, g.ToList())).ToList();
+            List<(int layer, List<Collider2D> colliders)> layers = Live<Collider2D>().Where(c => c.enabled)
+                .GroupBy(c => c.gameObject.layer).Select(g => (g.Key, g.ToList())).ToList();
             HashSet<(int, int)> now = new HashSet<(int, int)>();
             List<(Collider2D, Collider2D, string)> events = new List<(Collider2D, Collider2D, string)>();
             for (int l = 0; l < layers.Count; l++)
