@@ -61,6 +61,8 @@ public class Scene
         Add<CircleShadowComponent>(Make("Shadow", player.transform), s => s.fShadowCasterHeight = 5f);
         GameObject beam = Projectile("laser_beam", LayerPlayerProjectile, 0f, 1.5f, 3f);
         Add<MeshRenderer>(beam);
+        // The box spans the beam's one-unit mesh, so TM_Weapon's scale makes it the beam's length.
+        beam.GetComponent<BoxCollider2D>().size = Vector2.one;
         TM_Projectile beamShot = beam.GetComponent<TM_Projectile>();
         beamShot.DontDestroyOnHit = true;
         beamShot.DamageEveryThisOften = 0.1f;

@@ -121,21 +121,29 @@ namespace UnityEngine
         internal virtual Vector2 HalfSize => Vector2.zero;
         internal virtual float Radius => -1f;
 
-        /// <summary>Boxes are axis aligned around the transform's position; sizes follow the scale.</summary>
+        /// <summary>Boxes sit around the transform's position and turn with its z rotation; sizes follow the scale.</summary>
         internal static bool Overlap(Collider2D a, Collider2D b)
         {
             if (a.Radius < 0 && b.Radius >= 0) return Overlap(b, a);
             Vector2 d = (Vector2)(b.transform.position - a.transform.position);
             if (a.Radius >= 0 && b.Radius >= 0) return d.sqrMagnitude <= (a.Radius + b.Radius) * (a.Radius + b.Radius);
-            Vector2 h = b.HalfSize;
+            Vector2 h = b.HalfSize, bx = b.transform.right, by = b.transform.up;
             if (a.Radius >= 0)
             {
-                Vector2 outside = new Vector2(Math.Max(Math.Abs(d.x) - h.x, 0), Math.Max(Math.Abs(d.y) - h.y, 0));
+                // The circle's centre in the box's own axes.
+                Vector2 outside = new Vector2(Math.Max(Math.Abs(Vector2.Dot(d, bx)) - h.x, 0), Math.Max(Math.Abs(Vector2.Dot(d, by)) - h.y, 0));
                 return outside.sqrMagnitude <= a.Radius * a.Radius;
             }
-            Vector2 ha = a.HalfSize;
-            return Math.Abs(d.x) <= ha.x + h.x && Math.Abs(d.y) <= ha.y + h.y;
+            // Two boxes meet unless one of their four axes separates them.
+            Vector2 ha = a.HalfSize, ax = a.transform.right, ay = a.transform.up;
+            foreach (Vector2 axis in new[] { ax, ay, bx, by })
+            {
+                if (Math.Abs(Vector2.Dot(d, axis)) > Reach(ha, ax, ay, axis) + Reach(h, bx, by, axis)) return false;
+            }
+            return true;
         }
+
+        static float Reach(Vector2 half, Vector2 x, Vector2 y, Vector2 axis) => half.x * Math.Abs(Vector2.Dot(x, axis)) + half.y * Math.Abs(Vector2.Dot(y, axis));
     }
 
     public class BoxCollider2D : Collider2D
