@@ -81,14 +81,16 @@ public class PlayerController : MonoBehaviour
                 TM_Weapon weapon;
                 if (currentForm == EShipForm.triangle)
                 {
-                    // Jet: guns face the way the ship last moved; square pieces shield toward the
-                    // right stick.
+                    // Jet: guns face the way the ship last moved; square pieces stand side by
+                    // side, one unit apart, across the right stick's direction 2 units out.
                     weapon = piece.airWeapon;
                     weapon.transform.up = vFacing;
                     if (iShape == (int)EShipForm.square && vRightStick != Vector2.zero)
                     {
                         piece.EnableSquareShieldBlockingAction();
-                        piece.vPositionAdjustment = (Vector3)vRightStick * 1.5f;
+                        int i = myPieces[iShape].IndexOf(piece);
+                        Vector2 vAcross = new Vector2(-vRightStick.y, vRightStick.x) * (i - (myPieces[iShape].Count - 1) * 0.5f);
+                        piece.vPositionAdjustment = (Vector3)(vRightStick * 2f + vAcross - FormationOffset(iShape, i));
                     }
                     else
                     {
@@ -143,13 +145,17 @@ public class PlayerController : MonoBehaviour
     {
         for (int iShape = 0; iShape < myPieces.Length; iShape++)
         {
-            float fRadius = iShape == (int)currentForm ? 1f : (iShape == (int)EShipForm.circle ? 2f : 3f);
             for (int i = 0; i < myPieces[iShape].Count; i++)
             {
-                float fAngle = 360f * i / myPieces[iShape].Count;
-                myPieces[iShape][i].MoveToNewTransformOffset(TM_Utilities.Rotate2DVector(Vector2.up * fRadius, fAngle));
+                myPieces[iShape][i].MoveToNewTransformOffset(FormationOffset(iShape, i));
             }
         }
+    }
+
+    Vector2 FormationOffset(int iShape, int i)
+    {
+        float fRadius = iShape == (int)currentForm ? 1f : (iShape == (int)EShipForm.circle ? 2f : 3f);
+        return TM_Utilities.Rotate2DVector(Vector2.up * fRadius, 360f * i / myPieces[iShape].Count);
     }
 
     public void AddShape(EShipForm shape, int iCount)
