@@ -81,17 +81,26 @@ public class JobTests : Play
         Assert.All(shots, p => Assert.Equal(1, p.iFakeAltitude));
         Assert.All(shots, p => Assert.True(p.vDirection.y > 0.99f));
 
-        // Five shots blocked by a shielding square cost no time and fire the laser.
+        // Five shots at the core from the stick's side, up to 24 degrees off it, are blocked by the
+        // shielding squares: they cost no time and fire the laser.
         Do("axis Xbox360ControllerRightX 1", "wait 0.2");
-        ShapeComponent shield = Player.GetComponentInChildren<ShapeComponent>();
         float time = Game.TimeRemaining();
         for (int i = 0; i < 5; i++)
         {
-            Shoot(EnemyShot, shield.transform.position);
+            Vector3 from = TM_Utilities.Rotate2DVector(new Vector2(4f, 0f), (i - 2) * 12f);
+            TM_Projectile shot = Shoot(EnemyShot, Player.transform.position + from);
+            shot.vDirection = -from.normalized;
+            shot.fSpeed = 12f;
             Do("wait 0.05");
         }
+        Do("wait 0.2");
         Assert.Equal(time, Game.TimeRemaining());
         Assert.Contains(All<TM_Projectile>(), p => p.gameObject.name == "laser_beam(Clone)");
+
+        // The laser points the way the ship last moved and reaches 10 units.
+        EnemyAI bat = Spawn<EnemyAI>("prefabs/enemy_flying_bat", Player.transform.position + new Vector3(0f, 9f, 0f));
+        Do("wait 0.1");
+        Assert.True(bat == null);
         NoExceptions();
     }
 
