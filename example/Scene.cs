@@ -16,6 +16,8 @@ public class Scene
         (LayerPlayerProjectile, LayerEnemy), (LayerPlayerProjectile, LayerHex),
         (LayerEnemyProjectile, LayerPlayer), (LayerEnemyProjectile, LayerPiece), (LayerCollectable, LayerPlayer),
     };
+    /// <summary>Seconds a swarm mover keeps one goal around the player before it picks the next.</summary>
+    static readonly Vector2 SwarmGoalTime = new Vector2(1f, 3f);
 
     public GameManager Game;
     public PlayerController Player;
@@ -143,14 +145,14 @@ public class Scene
         Add<MoreProjectilesOnDeathComponent>(shell, m => { m.Prefab_SmallerProjectilesToFire = shot; m.MinMax_NumProjectilesToFire = new Vector2(4f, 6f); });
 
         GameObject bat = Enemy("enemy_flying_bat", EShipForm.triangle, 2f, 10, debris, shot);
-        Add<AIMove_Swarm>(bat, m => m.MaxMoveSpeed = 12f);
+        Add<AIMove_Swarm>(bat, m => { m.MaxMoveSpeed = 12f; m.MinMaxTime_NewGoal = SwarmGoalTime; });
         GameObject gunship = Enemy("enemy_purple_gunship", EShipForm.triangle, 6f, 25, debris, shot);
         gunship.GetComponent<TM_Weapon>().AnglesToFireMultipleProjectilesFrom = new List<float> { -20f, 20f };
-        Add<AIMove_Swarm>(gunship);
-        Add<AIMove_Swarm>(Enemy("enemy_purple_loomer", EShipForm.triangle, 10f, 50, debris, missile), m => m.MaxMoveSpeed = 6f);
+        Add<AIMove_Swarm>(gunship, m => m.MinMaxTime_NewGoal = SwarmGoalTime);
+        Add<AIMove_Swarm>(Enemy("enemy_purple_loomer", EShipForm.triangle, 10f, 50, debris, missile), m => { m.MaxMoveSpeed = 6f; m.MinMaxTime_NewGoal = SwarmGoalTime; });
         GameObject purpleBase = Enemy("enemy_purple_base", EShipForm.triangle, 30f, 100, debris, shot);
         Add<SpawnMoreEnemiesComponent>(purpleBase, s => { s.Prefab_MensToSpawn = bat; s.MinMax_NumToSpawn = new Vector2(2f, 4f); s.TimeBetweenSpawns = 0.3f; });
-        Add<AIMove_Swarm>(Enemy("enemy_ground_spider", EShipForm.square, 2f, 10, debris, spiderShot), m => m.MaxMoveSpeed = 8f);
+        Add<AIMove_Swarm>(Enemy("enemy_ground_spider", EShipForm.square, 2f, 10, debris, spiderShot), m => { m.MaxMoveSpeed = 8f; m.MinMaxTime_NewGoal = SwarmGoalTime; });
         Hovertank(Enemy("enemy_ground_tank", EShipForm.square, 8f, 50, debris, shot), false);
         Hovertank(Enemy("enemy_ground_siegetank", EShipForm.square, 12f, 75, debris, shell), true);
         GameObject dreadnought = Enemy("enemy_ground_dreadnought", EShipForm.square, 1000f, 1000, debris, shot, 4f);
