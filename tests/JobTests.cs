@@ -183,8 +183,14 @@ public class JobTests : Play
         StartRun();
         LeaveStart();
         EnemyAI bat = Spawn<EnemyAI>("prefabs/enemy_flying_bat", Player.transform.position + new Vector3(5f, 0f, 0f));
-        float before = Game.TimeRemaining();
-        Do("wait 3");
+        float before = Game.TimeRemaining(), nearest = float.MaxValue;
+        Do("wait 2");
+        for (int i = 0; i < 4; i++)
+        {
+            Do("wait 0.25");
+            nearest = System.Math.Min(nearest, (bat.transform.position - Player.transform.position).magnitude);
+        }
+        Assert.True(nearest > 4f, $"the bat came within {nearest} of the ship");
         Assert.Empty(Shots(Scene.LayerEnemyProjectile));
         Assert.InRange(before - Game.TimeRemaining(), 2.9f, 3.1f);
         before = Game.TimeRemaining();
