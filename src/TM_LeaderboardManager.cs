@@ -155,9 +155,8 @@ public class TM_LeaderboardManager : MonoBehaviour
 
         if (!string.IsNullOrEmpty(strMostRecentURLReadyPlayerName))
         {
-            // Only spaces are escaped by hand; the escaped name is also reused later in the
-            // pipe-get URL.
-            strMostRecentURLReadyPlayerName = strMostRecentURLReadyPlayerName.Replace(" ", "%20");
+            // Escaped as one path segment; the escaped name is also reused later in the pipe-get URL.
+            strMostRecentURLReadyPlayerName = System.Uri.EscapeDataString(strMostRecentURLReadyPlayerName);
         }
 
         // Shape is .../add-pipe/name/val1/val2, with /val3 appended only when present.
@@ -165,7 +164,7 @@ public class TM_LeaderboardManager : MonoBehaviour
 
         if (!string.IsNullOrEmpty(fixedVal3))
         {
-            fixedVal3 = fixedVal3.Replace(" ", "%20");
+            fixedVal3 = System.Uri.EscapeDataString(fixedVal3);
             urlBuilder.Append("/" + fixedVal3);
         }
 

@@ -252,14 +252,14 @@ public class JobTests : Play
 
         Do("key Return");
         Assert.Equal("UI_GameOver", OnScreen);
-        Do("type ACE", "key Backspace", "type Y PILOT");
+        Do("type ACE", "key Backspace", "type Y PILOT/2?");
         UI_GameOver gameOver = GameObject.Find("UI_GameOver").GetComponent<UI_GameOver>();
-        Assert.Equal("ACY PILOT", gameOver.textName.text);
+        Assert.Equal("ACY PILOT/2?", gameOver.textName.text);
         Assert.Equal("Score\n" + score, gameOver.textScore.text);
         Do("key Return", "wait 0.2");
         Assert.Equal("UI_Leaderboards", OnScreen);
-        Assert.Equal("ACY PILOT", Game.strPlayerHighScoreName);
-        Assert.Equal(new[] { "1 ACY PILOT " + score + " *" }, BoardRows);
+        Assert.Equal("ACY PILOT/2?", Game.strPlayerHighScoreName);
+        Assert.Equal(new[] { "1 ACY PILOT/2? " + score + " *" }, BoardRows);
         NoExceptions();
     }
 
