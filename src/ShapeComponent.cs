@@ -86,7 +86,8 @@ public class ShapeComponent : MonoBehaviour
     {
         float fTime = 0f;
         Vector3 vKickDir = Random.onUnitSphere;
-        vKickDir.z = transform.localPosition.z;
+        vKickDir.z = 0f;
+        vKickDir.Normalize();
 
         Vector3 vFakePosition = vStartPosition;
 
