@@ -36,12 +36,12 @@ public class MoreProjectilesOnDeathComponent : MonoBehaviour {
         int numBullets = (int)UnityEngine.Random.Range(MinMax_NumProjectilesToFire.x, MinMax_NumProjectilesToFire.y + 1);
         // Bullets are spaced evenly around a random start angle. For example, 4 bullets go out 90
         // degrees apart.
-        float increment = 360.0f / (float)numBullets;
+        float increment = 360.0f / numBullets;
         float startDir = UnityEngine.Random.Range(0f, 360f);
 
         for (int i = 0; i < numBullets; i++)
         {
-            GameObject goBullet = (GameObject)GameObject.Instantiate(Prefab_SmallerProjectilesToFire);
+            GameObject goBullet = GameObject.Instantiate(Prefab_SmallerProjectilesToFire);
             TM_Projectile scripBullet = goBullet.GetComponent<TM_Projectile>();
 
             // Set it up

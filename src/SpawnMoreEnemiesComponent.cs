@@ -49,7 +49,7 @@ public class SpawnMoreEnemiesComponent : MonoBehaviour
         int iNumToSpawn = UnityEngine.Random.Range((int)MinMax_NumToSpawn.x, (int)MinMax_NumToSpawn.y + 1);
         for (int i = 0; i < iNumToSpawn; i++ )
         {
-            GameObject newMans = Instantiate(Prefab_MensToSpawn) as GameObject;
+            GameObject newMans = Instantiate(Prefab_MensToSpawn);
             newMans.transform.position = vSpawnPosition;
 
             AIMove_Base moveComponent = newMans.GetComponent<AIMove_Base>();

@@ -233,7 +233,7 @@ public class TM_Projectile : MonoBehaviour
 	{
 		if ( Prefab_Impact != null )
 		{
-			GameObject goImpact = (GameObject) Instantiate( Prefab_Impact );
+			GameObject goImpact = Instantiate( Prefab_Impact );
 			goImpact.transform.position = pos;
 			// The impact effect removes itself after 3 seconds.
 			Destroy( goImpact, 3 );

@@ -145,7 +145,7 @@ public class TM_Weapon : MonoBehaviour {
 	
 	// handles one shot as a function of weapon type. Returns the projectile class
 	protected virtual TM_Projectile FireOneShot(float deviateAngle) {
-		GameObject go = (GameObject)Instantiate(Prefab_Projectile);
+		GameObject go = Instantiate(Prefab_Projectile);
 		TM_Projectile p = go.GetComponent<TM_Projectile>();
 		
 		// Beam shots skip speed, direction and Launch, so the launch clip is played here instead.

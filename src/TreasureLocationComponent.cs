@@ -51,7 +51,7 @@ public class TreasureLocationComponent : MonoBehaviour
         // Five hexes in a chain. Each step goes down-left (30%) or 1.5 to the right.
         for (; i < iNumTreasureHexesPerSegment; i++)
         {
-            GameObject breakableHex = Instantiate(Prefab_BreakableHex) as GameObject;
+            GameObject breakableHex = Instantiate(Prefab_BreakableHex);
             breakableHex.transform.position = vCurrentPos;
             if (UnityEngine.Random.value < 0.3f)
             {

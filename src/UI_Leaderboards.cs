@@ -229,7 +229,7 @@ public class UI_Leaderboards : TM_UI_Base
             if (rankEntry == null)
             {
                 // create a new one.
-                rankEntry = (GameObject)Instantiate(prefab_RankEntry);
+                rankEntry = Instantiate(prefab_RankEntry);
                 rankEntries[iNumDisplayed] = rankEntry;
                 // Rows are created only when a slot is first needed, then kept under the canvas
                 // for reuse.
