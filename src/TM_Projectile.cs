@@ -103,12 +103,12 @@ public class TM_Projectile : MonoBehaviour
 		// resize
 		if ( SizeDeltaOverTime != 0 )
 		{
-			Vector3 v = base.transform.localScale;
+			Vector3 v = transform.localScale;
 			// Growth is proportional to the current scale, so it compounds: a delta of 0.5 held
 			// for 2 seconds multiplies the size by about 2.7. Z is left unchanged.
 			v.x += v.x * SizeDeltaOverTime * Time.deltaTime;
 			v.y += v.y * SizeDeltaOverTime * Time.deltaTime;
-			base.transform.localScale = v;
+			transform.localScale = v;
 		}
 	}
 
@@ -118,22 +118,22 @@ public class TM_Projectile : MonoBehaviour
 		if ( bAlwaysRotateUp == true )
 		{
 			// Cross(up, forward) is (1,0,0), which fixes the sprite to world right.
-			base.transform.right = Vector3.Cross( Vector3.up, new Vector3(0, 0, 1) );
+			transform.right = Vector3.Cross( Vector3.up, new Vector3(0, 0, 1) );
 		}
 		else
 		{
 			// Puts transform.right perpendicular to vDirection in the XY plane; direction (1,0,0)
 			// gives right (0,-1,0).
-			base.transform.right = Vector3.Cross( vDirection, new Vector3(0, 0, 1) );
+			transform.right = Vector3.Cross( vDirection, new Vector3(0, 0, 1) );
 		}
 	}
 
 	public virtual void UpdateMovement()
 	{
 		// move in the direction of the velocity vector
-		Vector3 v = base.transform.position;
+		Vector3 v = transform.position;
 		v += vDirection * fSpeed * Time.deltaTime;
-		base.transform.position = v;
+		transform.position = v;
 	}
 
 	public virtual void Launch( Vector3 worldPosition, bool bSilent )
@@ -153,7 +153,7 @@ public class TM_Projectile : MonoBehaviour
 	{
 		// Hit callbacks and the combat veto run before the impact effect; destruction comes last.
 		bool bAllowDestroy = OnHitObject( hitObject.gameObject );
-		DoImpact( base.transform.position );
+		DoImpact( transform.position );
 		
 		// mark our payload as spent
 		if ( bLetSomeoneElseMoveMe == false )
@@ -225,7 +225,7 @@ public class TM_Projectile : MonoBehaviour
 
 		// do our thing
 		OnHitObject( hitObject.gameObject );
-		DoImpact( base.transform.position );
+		DoImpact( transform.position );
 
 	}
 
