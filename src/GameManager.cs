@@ -684,8 +684,8 @@ public class GameManager : MonoBehaviour {
 		GameObject go = GameObject.Instantiate(goPrefab);
 		go.transform.position = vLocation;
 
-		CollectableComponent corr = go.GetComponent<CollectableComponent>();
-		corr.LaunchCollectable(Vector3.zero, 15f, fDesiredTime);
+		CollectableComponent collectable = go.GetComponent<CollectableComponent>();
+		collectable.LaunchCollectable(Vector3.zero, 15f, fDesiredTime);
 	}
 		
 	public Vector3 GetLocationNearLocation(Vector3 vNearHere, float fMinRange, float fMaxRange)

@@ -83,19 +83,19 @@ public class TreasureLocationComponent : MonoBehaviour
     {
 
         // Points from the camera to this site, flattened to the XY plane.
-        Vector3 vToCamera = transform.position - Camera.main.transform.position;
-        vToCamera.z = 0;
+        Vector3 vFromCamera = transform.position - Camera.main.transform.position;
+        vFromCamera.z = 0;
 
         float fCameraOrthoDist = Camera.main.orthographicSize;
         
         // if can't see it 
-        if(vToCamera.sqrMagnitude > fCameraOrthoDist * fCameraOrthoDist)
+        if(vFromCamera.sqrMagnitude > fCameraOrthoDist * fCameraOrthoDist)
         {
             Vector3 vCamera = Camera.main.transform.position;
-            Vector3 vNewPos = vCamera + vToCamera.normalized * fCameraOrthoDist * 0.8f;
+            Vector3 vNewPos = vCamera + vFromCamera.normalized * fCameraOrthoDist * 0.8f;
             // The text sits at 68%, inside the arrow at 80%, so it stays between the arrow and the
             // centre.
-            Vector3 vNewTxtPos = vCamera + vToCamera.normalized * fCameraOrthoDist * 0.68f;
+            Vector3 vNewTxtPos = vCamera + vFromCamera.normalized * fCameraOrthoDist * 0.68f;
 
             vNewPos.z = -5f;
             vNewTxtPos.z = -5f;
@@ -103,15 +103,15 @@ public class TreasureLocationComponent : MonoBehaviour
 
             // Vector2.Angle is unsigned (0 to 180). Mirroring for targets on the right gives a
             // full turn. A target straight to the right gives 90, then 270.
-            float fAngle = Vector2.Angle(Vector2.up, vToCamera);
-            if (vToCamera.x > 0f)
+            float fAngle = Vector2.Angle(Vector2.up, vFromCamera);
+            if (vFromCamera.x > 0f)
                 fAngle = 360f - fAngle;
             
             myPointingArrow.transform.rotation = Quaternion.Euler(0f, 0f, fAngle);
 
             tmpDistance.transform.position = vNewTxtPos;
             tmpDistance.color = Color.white;
-            tmpDistance.text = vToCamera.magnitude.ToString("0.00");
+            tmpDistance.text = vFromCamera.magnitude.ToString("0.00");
         }
         else
         {
