@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test a job of shared/jobs.md, each played as the example's user plays it.</summary>
+/// <summary>One test for each thing the game offers, each played as the example's user plays it.</summary>
 public class JobTests : Play
 {
     [Fact]
